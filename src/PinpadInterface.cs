@@ -168,7 +168,7 @@ namespace Pinpadremota
 			{
 				objerventa.eserror = true;
 				objerventa.stext.Append("No se han encontrado las dlls en la ruta: ");
-				objerventa.stext.Append(@"C:libreriasbanorte");
+				objerventa.stext.Append(Ruta);
 				EscribirLog(objerventa.stext.ToString());
 				return objerventa;
 			}
@@ -274,7 +274,7 @@ namespace Pinpadremota
 			{
 				objerventa.eserror = true;
 				objerventa.stext.Append("No se han encontrado las dlls en la ruta: ");
-				objerventa.stext.Append(@"C:libreriasbanorte");
+				objerventa.stext.Append(Ruta);
 				EscribirLog(objerventa.stext.ToString());
 				return objerventa;
 			}
