@@ -9,21 +9,29 @@ namespace Pinpadremota.Tests
 {
     public class ImplementacionTests
     {
-        [Fact]
-        public void MainPrintsItsLine()
+        /// <summary>
+        /// What the action writes to the console.
+        /// </summary>
+        internal static string Salida(Action accion)
         {
             TextWriter original = Console.Out;
             StringWriter salida = new StringWriter();
             Console.SetOut(salida);
             try
             {
-                Implementacion.Main(new string[0]);
+                accion();
             }
             finally
             {
                 Console.SetOut(original);
             }
-            Assert.Equal("Pinpad inicializado correctamente." + Environment.NewLine, salida.ToString());
+            return salida.ToString();
+        }
+
+        [Fact]
+        public void MainPrintsItsLine()
+        {
+            Assert.Equal("Pinpad inicializado correctamente." + Environment.NewLine, Salida(() => Implementacion.Main(new string[0])));
         }
     }
 }

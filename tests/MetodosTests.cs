@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Xunit;
 
 namespace Pinpadremota.Tests
@@ -30,18 +29,7 @@ namespace Pinpadremota.Tests
         public void VaciaAndConsolaSayTheLoadWorked()
         {
             Assert.Equal("ya corrio la funcion", Metodos.Vacia());
-            TextWriter original = Console.Out;
-            StringWriter salida = new StringWriter();
-            Console.SetOut(salida);
-            try
-            {
-                Metodos.Consola();
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-            Assert.Equal("Si se cargo corrctamente la dll" + Environment.NewLine, salida.ToString());
+            Assert.Equal("Si se cargo corrctamente la dll" + Environment.NewLine, ImplementacionTests.Salida(Metodos.Consola));
         }
     }
 }
