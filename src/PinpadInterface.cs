@@ -351,18 +351,17 @@ namespace Pinpadremota
 		/// Appends a timestamped line to a per-day file in the current working directory, so the
 		/// log location depends on where the host process was started.
 		/// </summary>
-		private void EscribirLog(string w)
+		private void EscribirLog(string texto)
 		{
-			// Despite its name, this holds the date and picks the daily file, for example
-			// log240105.txt.
-			string hora = DateTime.Now.ToString("yyMMdd");
+			// The date picks the daily file, for example log240105.txt.
+			string dia = DateTime.Now.ToString("yyMMdd");
 			string fecha = DateTime.Now.ToString("yyMMdd") + "_" + DateTime.Now.ToString("HHmmss");
 			// If opening the file throws, the exception leaves this method and reaches the caller;
 			// inside RealizarVenta that lands in the catch block, which logs again.
-			StreamWriter log = File.AppendText("log" + hora + ".txt");
+			StreamWriter log = File.AppendText("log" + dia + ".txt");
 			try
 			{
-				log.WriteLine("[" + fecha + "]" + w);
+				log.WriteLine("[" + fecha + "]" + texto);
 				log.Close();
 			}
 
