@@ -59,7 +59,7 @@ namespace Pinpadremota
 		[DllImport("Pinpad.tpv", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
 		public static extern void PPSetCustomerRef5(string szparam);
 		[DllImport("Pinpad.tpv", CharSet = CharSet.Ansi, CallingConvention = CallingConvention.Cdecl)]
-		public static extern void PPSendTxn(int szparam);
+		public static extern void PPSendTxn(int segundostimeout);
 		/// <summary>
 		/// Getters write a null-terminated ANSI string into the caller's StringBuilder and take no
 		/// length, so the buffer capacity must cover the reply.
