@@ -163,8 +163,7 @@ namespace Pinpadremota
 
 			// Must come before the first call into Pinpad.tpv, because the DLL is loaded on that
 			// first call and the search path is read only then.
-			bool Respuesta = SetDllDirectory(Ruta);
-			if (Respuesta == false)
+			if (!SetDllDirectory(Ruta))
 			{
 				objerventa.eserror = true;
 				objerventa.stext.Append("No se han encontrado las dlls en la ruta: ");
@@ -246,11 +245,9 @@ namespace Pinpadremota
 				Console.WriteLine("Error al llamar la transaccion: " + e.Message);
 			}
 
-			// The null-conditional operators have no effect, because the builders are always
-			// created with the object.
-			Console.WriteLine("m_paywresult: " + objerventa.spaywresult?.ToString());
-			Console.WriteLine("m_paywcode: " + objerventa.spaywcode?.ToString());
-			Console.WriteLine("m_text: " + objerventa.stext?.ToString());
+			Console.WriteLine("m_paywresult: " + objerventa.spaywresult.ToString());
+			Console.WriteLine("m_paywcode: " + objerventa.spaywcode.ToString());
+			Console.WriteLine("m_text: " + objerventa.stext.ToString());
 			return objerventa;
 		}
 		/// <summary>
@@ -269,8 +266,7 @@ namespace Pinpadremota
 			RespuestaVenta objerventa = new RespuestaVenta();
 			string Ruta = @"C:\libreriasbanorte";
 
-			bool Respuesta = SetDllDirectory(Ruta);
-			if (Respuesta == false)
+			if (!SetDllDirectory(Ruta))
 			{
 				objerventa.eserror = true;
 				objerventa.stext.Append("No se han encontrado las dlls en la ruta: ");
@@ -341,9 +337,9 @@ namespace Pinpadremota
 				Console.WriteLine("Error al llamar la transaccion: " + e.Message);
 			}
 
-			Console.WriteLine("m_paywresult: " + objerventa.spaywresult?.ToString());
-			Console.WriteLine("m_paywcode: " + objerventa.spaywcode?.ToString());
-			Console.WriteLine("m_text: " + objerventa.stext?.ToString());
+			Console.WriteLine("m_paywresult: " + objerventa.spaywresult.ToString());
+			Console.WriteLine("m_paywcode: " + objerventa.spaywcode.ToString());
+			Console.WriteLine("m_text: " + objerventa.stext.ToString());
 			return objerventa;
 		}
 
